@@ -102,6 +102,7 @@ public class LevelManager : MonoBehaviour
                 {
                     resetTrig = false;
                     mover.haseat = 0;
+                    mover.relocate = true;
                     levelStatus = -1;
                     staytimecount = 0;
                     currentLevel++;
