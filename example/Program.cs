@@ -13,6 +13,7 @@ string line;
 while (!Application.quitRequested && (line = Console.ReadLine()) != null)
 {
     var word = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+    int frames = 0;
     switch (word.FirstOrDefault())
     {
         case "mouse":
@@ -20,19 +21,19 @@ while (!Application.quitRequested && (line = Console.ReadLine()) != null)
             break;
         case "key":
             Input.keysDown.Add(Enum.Parse<KeyCode>(word[1]));
-            Engine.Step(frame);
-            time += frame;
+            frames = 1;
             break;
         case "wait":
-            for (int n = (int)MathF.Round(Number(word[1]) / frame); n > 0 && !Application.quitRequested; n--)
-            {
-                Engine.Step(frame);
-                time += frame;
-            }
+            frames = (int)MathF.Round(Number(word[1]) / frame);
             break;
         default:
             Console.WriteLine("commands: mouse X Y, key Space|R|Escape, wait S");
             continue;
+    }
+    for (; frames > 0 && !Application.quitRequested; frames--)
+    {
+        Engine.Step(frame);
+        time += frame;
     }
     var manager = GameScene.manager;
     var mover = GameScene.mover;

@@ -230,10 +230,12 @@ public class GameTests
         {
             new GameObject("player");
             var o = new GameObject("trap");
-            new GameObject("side1").transform.SetParent(o.transform);
-            new GameObject("side2").transform.SetParent(o.transform);
-            o.transform.GetChild(0).gameObject.AddComponent<ParticleSystem>();
-            o.transform.GetChild(1).gameObject.AddComponent<ParticleSystem>();
+            foreach (var name in new[] { "side1", "side2" })
+            {
+                var side = new GameObject(name);
+                side.transform.SetParent(o.transform);
+                side.AddComponent<ParticleSystem>();
+            }
             trap = o.AddComponent<Trap>();
             (trap.dangerTime, trap.safeTime) = (dangerTime, safeTime);
         });
