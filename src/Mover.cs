@@ -72,9 +72,9 @@ public class Mover : MonoBehaviour
             }
 
             Vector3 point_NDC = Camera.main.WorldToScreenPoint(transform.position);
-            // Screen position as a fraction of a 1920x1080 screen.
-            bloomNoise.SetFloat("posx", point_NDC.x/1920);
-            bloomNoise.SetFloat("posy", point_NDC.y/1080);
+            // Screen position as a fraction of the screen's width and height.
+            bloomNoise.SetFloat("posx", point_NDC.x/Screen.width);
+            bloomNoise.SetFloat("posy", point_NDC.y/Screen.height);
         }
     }
 

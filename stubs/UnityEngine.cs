@@ -182,7 +182,14 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => keysDown.Contains(key);
     }
 
-    // Orthographic, on a 1920x1080 screen; a screen point's z is its distance from the camera.
+    // The screen's size in pixels; set by the host.
+    public static class Screen
+    {
+        public static int width { get; set; } = 1920;
+        public static int height { get; set; } = 1080;
+    }
+
+    // Orthographic, filling the screen; a screen point's z is its distance from the camera.
     public class Camera : Component
     {
         public float orthographicSize = 5;
@@ -190,16 +197,16 @@ namespace UnityEngine
         public static Camera main =>
             Engine.objects.FirstOrDefault(o => o.tag == "MainCamera" && o.activeInHierarchy)?.GetComponent<Camera>();
 
-        float pixelsPerUnit => 1080 / (2 * orthographicSize);
+        float pixelsPerUnit => Screen.height / (2 * orthographicSize);
 
         public Vector3 WorldToScreenPoint(Vector3 position)
         {
             var d = position - transform.position;
-            return new Vector3(960 + d.x * pixelsPerUnit, 540 + d.y * pixelsPerUnit, d.z);
+            return new Vector3(Screen.width / 2f + d.x * pixelsPerUnit, Screen.height / 2f + d.y * pixelsPerUnit, d.z);
         }
 
         public Vector3 ScreenToWorldPoint(Vector3 position) =>
-            transform.position + new Vector3((position.x - 960) / pixelsPerUnit, (position.y - 540) / pixelsPerUnit, position.z);
+            transform.position + new Vector3((position.x - Screen.width / 2f) / pixelsPerUnit, (position.y - Screen.height / 2f) / pixelsPerUnit, position.z);
     }
 
     public class Material

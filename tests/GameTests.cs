@@ -10,6 +10,9 @@ public class GameTests
 {
     const float Frame = 1 / 60f;
 
+    // The stand-in keeps the screen in statics too.
+    public GameTests() => (Screen.width, Screen.height) = (1920, 1080);
+
     static LevelManager Manager => GameScene.manager;
     static Mover Player => GameScene.mover;
 
@@ -92,6 +95,14 @@ public class GameTests
         var at = Player.transform.position;
         Assert.True((at - new Vector3(-6, -2, 0)).sqrMagnitude <= 0.01f);
         Run(0.5f);
+        Assert.Equal(at, Player.transform.position);
+        Assert.Equal((960 + 108 * at.x) / 1920, Player.bloomNoise.GetFloat("posx"), 4);
+        Assert.Equal((540 + 108 * at.y) / 1080, Player.bloomNoise.GetFloat("posy"), 4);
+
+        // At 1280x720 the player's place on the screen, as a fraction, is the same.
+        (Screen.width, Screen.height) = (1280, 720);
+        Input.mousePosition = new Vector3(640 + 72 * at.x, 360 + 72 * at.y, 0);
+        Engine.Step(Frame);
         Assert.Equal(at, Player.transform.position);
         Assert.Equal((960 + 108 * at.x) / 1920, Player.bloomNoise.GetFloat("posx"), 4);
         Assert.Equal((540 + 108 * at.y) / 1080, Player.bloomNoise.GetFloat("posy"), 4);
