@@ -39,10 +39,10 @@ public class Mover : MonoBehaviour
         if (!relocate)
         {
             Vector3 point = Camera.main.WorldToScreenPoint(transform.position);
-            Vector3 distance = Input.mousePosition;
-            distance.z = point.z;
+            Vector3 mousePoint = Input.mousePosition;
+            mousePoint.z = point.z;
 
-            Vector3 destination = Camera.main.ScreenToWorldPoint(distance);
+            Vector3 destination = Camera.main.ScreenToWorldPoint(mousePoint);
 
             if (isAccel)
             {
@@ -71,10 +71,10 @@ public class Mover : MonoBehaviour
                 transform.position += speed * direction.normalized * Time.deltaTime;
             }
 
-            Vector3 point_NDC = Camera.main.WorldToScreenPoint(transform.position);
+            Vector3 screenPoint = Camera.main.WorldToScreenPoint(transform.position);
             // Screen position as a fraction of the screen's width and height.
-            bloomNoise.SetFloat("posx", point_NDC.x/Screen.width);
-            bloomNoise.SetFloat("posy", point_NDC.y/Screen.height);
+            bloomNoise.SetFloat("posx", screenPoint.x/Screen.width);
+            bloomNoise.SetFloat("posy", screenPoint.y/Screen.height);
         }
     }
 
