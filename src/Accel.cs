@@ -17,7 +17,7 @@ public class Accel : MonoBehaviour
     void Update()
     {
         Vector2 dist = new Vector2(mover.position.x - transform.position.x, mover.position.y - transform.position.y);
-        Vector2 direc = mover.gameObject.GetComponent<Mover>().direction.normalized;
+        Vector2 direc = mover.GetComponent<Mover>().direction.normalized;
 
         float dist_pow = dist.SqrMagnitude();
         // The y of a unit vector is the cosine of its angle from world up, so Acos gives 0 to 180
@@ -26,14 +26,14 @@ public class Accel : MonoBehaviour
 
         if (dist_pow < 8)
         {
-            float rotateAngle2 = Mathf.Acos(dot)*Mathf.Rad2Deg;
+            float rotateAngle = Mathf.Acos(dot)*Mathf.Rad2Deg;
             // Acos loses the side, so directions with x >= 0 are mirrored to a clockwise
             // (negative) Z angle.
             if (direc.x >= 0)
             {
-                rotateAngle2 = -rotateAngle2;
+                rotateAngle = -rotateAngle;
             }
-            transform.localEulerAngles = new Vector3(0, 0, rotateAngle2);
+            transform.localEulerAngles = new Vector3(0, 0, rotateAngle);
 
         }
     }
