@@ -4,7 +4,7 @@ public class Guide : MonoBehaviour
 {
 
     public Vector2[] targets;
-    int i;
+    int targetIndex;
     public float speed = 1;
     Vector3 dir;
     float distCount;
@@ -20,11 +20,11 @@ public class Guide : MonoBehaviour
     void Update()
     {
         if(go){
-            if(i < targets.Length)
+            if(targetIndex < targets.Length)
             {
                 // x picks direction: 0 up, 1 down, 2 left, 3 right; any other value keeps the
                 // previous direction.
-                switch(targets[i].x){
+                switch(targets[targetIndex].x){
                     case 0f:
                     dir = new Vector3(0,1f,0);
                     break;
@@ -42,9 +42,9 @@ public class Guide : MonoBehaviour
                 distCount += speed * Time.deltaTime;
                 // y is the step length; the step ends only once it is exceeded, and the overshoot
                 // is dropped.
-                if(distCount > targets[i].y)
+                if(distCount > targets[targetIndex].y)
                 {
-                    i++;
+                    targetIndex++;
                     distCount = 0;
                 }
 
