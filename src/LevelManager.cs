@@ -40,7 +40,7 @@ public class LevelManager : MonoBehaviour
                 
             case -1:
                 // The first child of each level object marks where the player starts.
-                startPosCurrentLevel = levels[currentLevel].transform.GetChild(0).transform.position;
+                startPosCurrentLevel = levels[currentLevel].transform.GetChild(0).position;
                 levelStatus = 0;
                 break;
             
@@ -60,7 +60,7 @@ public class LevelManager : MonoBehaviour
                 // screen transaction finished, reset mover, start playing
                 if (staytimecount >= 0.2 && !resetTrig) 
                 {
-                    mover.gameObject.transform.position = startPosCurrentLevel;
+                    mover.transform.position = startPosCurrentLevel;
                     // resetTrig stops the teleport and re-enable from repeating on every frame
                     // between 0.2 and 0.8 s.
                     resetTrig = true;
